@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Reflection;
 using System.Drawing;
-using Sage.LS1.Messaging;
 using Telerik.WinControls;
 using Telerik.WinControls.UI;
 using System.Linq;
