@@ -1,10 +1,12 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Sage.UI.AppShell;
 using Sage.UI.AppShell.Host;
 using Syncfusion.Windows.Forms.Tools;
+using Telerik.WinControls.UI;
 using Xunit;
 
 namespace Tests
@@ -22,6 +24,22 @@ namespace Tests
             shell.OpenTask(new ShellTask(name, name, -1), probe, null);
             Ui.Pump(() => Tabs(shell).TabCount > 0 && probe.Heard.Contains("OnLoad"));
             return probe;
+        }
+
+        [Fact]
+        public void ExampleOpensTheWebAndFormTabsBesideTheSnapin()
+        {
+            string page = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "page.html");
+            ShellWindow shell = Example.Program.Start(page);
+            shell.Show();
+            Ui.Pump(() => shell.OpenWindows.Count == 2 && Ui.Find<RadDropDownList>(shell).Text == page);
+
+            Assert.Equal(new[] { "Web Page", "Notes" }, Tabs(shell).TabPages.Cast<TabPage>().Select(p => p.Text));
+            Assert.Equal(page, Ui.Find<RadDropDownList>(shell).Text);
+            Assert.IsType<Example.ExampleSnapin>(Ui.Find<SnapinWindow>(shell).ContainedSnapin);
+            Assert.Equal(Strings.WhatIsThis, shell.ToolStrip.Items[1].Text);
+            shell.Close();
+            Assert.True(shell.IsDisposed);
         }
 
         [Fact]

@@ -69,7 +69,7 @@ namespace Tests
                 Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
                 if (box != null)
                 {
-                    text = string.Join(" ", All(box).Select(c => c.Text)) + box.Text;
+                    text = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
                     timer.Stop();
                     box.Close();
                 }
