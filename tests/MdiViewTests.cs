@@ -75,9 +75,11 @@ namespace Tests
             Assert.Equal(child.ClientRectangle, probe.Panel.Bounds);
 
             ProbeWindow plain = new ProbeWindow();
-            shell.View.AddContentWindow(new ShellTask("p", "Plain", -1), plain);
+            int icon = shell.ImageManager.AddIconToImageList("icon", SystemIcons.Information.Handle);
+            shell.View.AddContentWindow(new ShellTask("p", "Plain", icon), plain);
             Ui.Pump(() => Tabs(shell).TabCount == 2);
             Assert.Equal("Plain", Tabs(shell).SelectedTab.Text);
+            Assert.Same(((IIconStore)shell.ImageManager).IconGetSmallIcon(icon), ((Form)plain.Panel.Parent).Icon);
 
             shell.View.AddContentWindow(new TaskReference(new ShellTask("A&B", "A&B", -1)), probe);
             Ui.Pump(() => Tabs(shell).SelectedIndex == 0);

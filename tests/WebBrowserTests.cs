@@ -76,6 +76,12 @@ namespace Tests
             Assert.Equal(a, Address(window).Text);
             Assert.Equal(new Uri(a).AbsoluteUri + "#ShellID7", Browser(window).Url.AbsoluteUri);
             Assert.Equal(a, window.GetDocumentName());
+            shell.DefaultWebPage = "";
+            window.Close();
+            window.Show();
+            Click(window, "_homeButton");
+            Ui.Pump(() => false);
+            Assert.Equal(a, Address(window).Text);
             string home = Page("home.html", "Home");
             shell.DefaultWebPage = home;
             window.Close();
