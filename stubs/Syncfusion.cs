@@ -31,11 +31,6 @@ namespace Syncfusion.Windows.Forms.Tools
             get { return _tabPanel == null ? new Form[0] : _tabPanel.TabPages.Cast<TabPage>().Select(p => (Form)p.Tag).ToArray(); }
         }
 
-        public MDITabPanel TabPanel
-        {
-            get { return _tabPanel; }
-        }
-
         /// <summary>Closes the selected tab's child: the close button on the strip.</summary>
         public Button CloseButton { get; private set; }
 
