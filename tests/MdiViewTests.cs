@@ -160,10 +160,7 @@ namespace Tests
                 theme["TabPanel.ActiveTabColor"] = Color.Green;
                 theme["TabPanel.TabForeColor"] = Color.Blue;
                 theme["TabPanel.ShowIconsInTabs"] = false;
-                ShellWindow shell = new ShellWindow(7) { Theme = theme };
-                shell.Show();
-                shell.ShowView(new MDIContentWindow());
-                Ui.Pump(() => Ui.Window(shell.View).Visible);
+                ShellWindow shell = Ui.Shell(theme);
                 MDITabPanel tabs = Tabs(shell);
 
                 Assert.Equal(style.Item2, tabs.TabStyle);

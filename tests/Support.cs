@@ -29,9 +29,9 @@ namespace Tests
         }
 
         /// <summary>A shown shell with the tabbed MDI view, as Example.Program joins them.</summary>
-        public static ShellWindow Shell()
+        public static ShellWindow Shell(Sage.UI.Themes.ITheme theme = null)
         {
-            ShellWindow shell = new ShellWindow(7);
+            ShellWindow shell = new ShellWindow(7) { Theme = theme };
             shell.Show();
             shell.ShowView(new MDIContentWindow());
             Pump(() => Window(shell.View).Visible);
