@@ -288,12 +288,10 @@ namespace Sage.UI.AppShell
 
         protected virtual void OnClose(bool closeContentWindow)
         {
-            // This decrement is not guarded by the null check below, so each call lowers the
-            // shared count.
-            _formContentWindowCount--;
-
             if ( _contentWindow != null )
             {
+                _formContentWindowCount--;
+
                 // The task is unregistered and the close message sent while the form still exists,
                 // before it is disposed.
                 this.UnregisterTask();

@@ -121,6 +121,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AFormThatClosedItselfIsCountedOffOnce()
+        {
+            ShellWindow shell = Ui.Shell();
+            ProbeFormWindow closesItself = Open(shell, new ShellTask("t1", "First", -1));
+            ProbeFormWindow stillOpen = Open(shell, new ShellTask("t2", "Second", -1));
+
+            closesItself.ContentWindow.Close();
+            shell.View.CloseContentWindow(closesItself.ID);
+            stillOpen.OnDeactivate();
+
+            Assert.Equal(2, shell.ToolStrip.Items.Count);
+            shell.Close();
+        }
+
+        [Fact]
         public void HelpButtonPostsContextHelpToTheForm()
         {
             ShellWindow shell = Ui.Shell();
