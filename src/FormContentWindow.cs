@@ -288,6 +288,11 @@ namespace Sage.UI.AppShell
 
         protected virtual void OnClose(bool closeContentWindow)
         {
+            // A closed window hears no more messages.
+            _appshell.LocalMessageBoard.TargetCache.RemoveRunningTarget( WhatsThisHelpMsgId, this );
+            _appshell.LocalMessageBoard.TargetCache.RemoveRunningTarget( AppShellClosingMsgId, this );
+            _appshell.LocalMessageBoard.TargetCache.RemoveRunningTarget( AppShellClosingAbortedMsgId, this );
+
             if ( _contentWindow != null )
             {
                 _formContentWindowCount--;
@@ -399,6 +404,13 @@ namespace Sage.UI.AppShell
 
         private void AddHelpButton()
         {
+            // The help request goes to the window activated last; OnDeactivate and OnClose take
+            // it off again.
+            if (EnableWhatsThisHelp)
+            {
+                this.AppShell.LocalMessageBoard.TargetCache.AddRunningTarget( WhatsThisHelpMsgId, this );
+            }
+
             // The first window to activate creates the shared items, tagged with its own ID. Later
             // activations see a non-empty list and add nothing.
             if (EnableWhatsThisHelp && (_toolBarButtonIdList.Count == 0))
@@ -414,7 +426,6 @@ namespace Sage.UI.AppShell
                     WhatsThisHelpIconIndex, Strings.WhatIsThis, 
                     WhatsThisHelpMsgId, this.ID, Guid.NewGuid().ToString() );
 
-                this.AppShell.LocalMessageBoard.TargetCache.AddRunningTarget( WhatsThisHelpMsgId, this );
                 toolbar.Append(button);
                 _toolBarButtonIdList.Add(button.ID);
             }
@@ -422,11 +433,12 @@ namespace Sage.UI.AppShell
 
         private void RemoveHelpButton()
         {
+            this.AppShell.LocalMessageBoard.TargetCache.RemoveRunningTarget( WhatsThisHelpMsgId, this );
+
             // Deactivating one window keeps the button while any form content window still exists.
             if ((_toolBarButtonIdList.Count > 0) && (_formContentWindowCount == 0))
             {
                 Trace.WriteLine(String.Format(@"!!!!!!Form content window count={0}", _formContentWindowCount));
-                this.AppShell.LocalMessageBoard.TargetCache.RemoveRunningTarget( WhatsThisHelpMsgId, this );
 
                 IToolBar toolbar = this.AppShell.ToolBar;
                 foreach ( string toolBarButtonId in _toolBarButtonIdList )
@@ -457,6 +469,7 @@ namespace Sage.UI.AppShell
                     Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(
                         "Sage.UI.AppShell.Res.WhatsThis.ico" );
                     Icon icon = new Icon( stream );
+                    stream.Dispose();
                     return this.AppShell.ImageManager.AddIconToImageList( WhatsThisHelpMsgId, icon.Handle );
                 }
             }

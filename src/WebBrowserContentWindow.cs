@@ -269,9 +269,9 @@ namespace Sage.UI.AppShell
                     isActiveElement.Value = (IsActive == true) ? "true" : "false";
                     documentTitleElement.Value = DocumentTitle;
                     // Reading the wrapped window would create it, so before it exists the saved
-                    // address is written back as it was restored. Once it exists, the current
-                    // address is saved instead of the starting one.
-                    urlElement.Value = (_webBrowserWindow == null) ? LastURLSpecifiedInSettings : _webBrowserWindow.CurrentURL;
+                    // address is written back as it was restored (empty when none was). Once it
+                    // exists, the current address is saved instead of the starting one.
+                    urlElement.Value = (_webBrowserWindow == null) ? (LastURLSpecifiedInSettings ?? "") : _webBrowserWindow.CurrentURL;
                     strXML = doc.ToString();
                 }
                 catch (Exception e)

@@ -280,7 +280,8 @@ namespace Sage.UI.AppShell
 			AddUrlToDropDown(_currentPage);
 			_backButton.Enabled = Browser.CanGoBack;
 			_forwardButton.Enabled = Browser.CanGoForward;
-			((WebBrowser)sender).Document.Window.Error += new HtmlElementErrorEventHandler(Window_Error);
+			if (((WebBrowser)sender).Document != null)
+				((WebBrowser)sender).Document.Window.Error += new HtmlElementErrorEventHandler(Window_Error);
 
 			// DocumentCompleted also fires for each frame, so the event is raised only when the
 			// completed path matches the top-level page.
@@ -293,9 +294,11 @@ namespace Sage.UI.AppShell
 			// use browser script error handling when page is Reconciliation Wizard
 			if (_currentPage.Contains("Reconciliation"))
 			{
-				// This class never sets it back to true, so later pages also show script errors
-				// once a Reconciliation page has loaded.
 				Browser.ScriptErrorsSuppressed = false;
+			}
+			else
+			{
+				Browser.ScriptErrorsSuppressed = true;
 			}
 		}
 
@@ -313,7 +316,9 @@ namespace Sage.UI.AppShell
 		private void Browser_Navigated(object sender, WebBrowserNavigatedEventArgs e)
 		{
 			SetAddressFromBrowser();
-			Browser.Document.Window.Error += new HtmlElementErrorEventHandler(Browser_ErrorEvent);
+			// Content that is not an HTML document, such as a folder, has no Document.
+			if (Browser.Document != null)
+				Browser.Document.Window.Error += new HtmlElementErrorEventHandler(Browser_ErrorEvent);
 		}
 
 		private void Browser_ErrorEvent(object sender, HtmlElementErrorEventArgs e)

@@ -146,6 +146,12 @@ namespace Tests
 
             Message help = window.Received.First(m => m.Msg == 0x0112);
             Assert.Equal(0xF180, help.WParam.ToInt32());
+
+            ProbeFormWindow second = Open(shell, new ShellTask("t2", "Second", -1));
+            shell.View.CloseContentWindow(window.ID);
+            shell.ToolStrip.Items[1].PerformClick();
+            Assert.True(Ui.Pump(() => second.Received.Any(m => m.Msg == 0x0112)));
+            Assert.Equal(1, window.Created);
             shell.Close();
         }
 

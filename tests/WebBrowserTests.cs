@@ -93,6 +93,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AFolderOpensUntaggedWithNoDocument()
+        {
+            WebBrowserContentWindow window = new WebBrowserContentWindow();
+            ShellWindow shell = Ui.Shell();
+            shell.OpenTask(new ShellTask("web", "Web", -1), window, _folder);
+
+            Assert.True(Ui.Pump(() => Address(window).Items.Count == 1));
+            Assert.Equal(_folder, Address(window).Text);
+            Assert.Equal(new Uri(_folder).AbsoluteUri, Browser(window).Url.AbsoluteUri);
+            shell.Close();
+        }
+
+        [Fact]
         public void TypedAddressesLoadOnceInTheListWithBackAndForward()
         {
             string a = Page("a.html", "A");
@@ -168,6 +181,9 @@ namespace Tests
             Assert.Contains("<URL>" + b + "</URL>", xml);
 
             WebBrowserContentWindow later = new WebBrowserContentWindow();
+            string unsaved = null;
+            Assert.Null(Ui.DismissMessageBox(() => unsaved = later.XML));
+            Assert.Contains("<URL></URL>", unsaved);
             later.XML = xml;
             Assert.Equal("B", later.DocumentTitle);
             shell.OpenTask(new ShellTask("w2", "Later", -1), later, a);

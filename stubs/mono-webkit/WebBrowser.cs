@@ -234,7 +234,8 @@ namespace Mono.WebKit
         /// <summary>
         /// Mono's control makes its Document ready only when a load finishes and never raises
         /// DocumentTitleChanged: the page is made ready before LoadCommited, and the event is raised
-        /// after a load whose title is new.
+        /// after a load whose title is new. A folder is shown as a folder view, not an HTML
+        /// document, so it has no Document until its load finishes.
         /// </summary>
         private void LoadPage(string uri, string html)
         {
@@ -247,7 +248,11 @@ namespace Mono.WebKit
             _window = (IWindow)new Page(typeof(IWindow), name => name == "get_Document" ? _document : null).GetTransparentProxy();
             _document = (IDocument)new Page(typeof(IDocument), name =>
                 name == "get_Title" ? pageTitle : name == "get_Url" ? uri : name == "get_Window" ? (object)_window : null).GetTransparentProxy();
-            typeof(System.Windows.Forms.WebBrowser).GetField("documentReady", NonPublic).SetValue(_control, true);
+            Uri address = new Uri(uri);
+            if (!(address.IsFile && Directory.Exists(address.LocalPath)))
+            {
+                typeof(System.Windows.Forms.WebBrowser).GetField("documentReady", NonPublic).SetValue(_control, true);
+            }
             if (LoadCommited != null)
             {
                 LoadCommited(this, new LoadCommitedEventArgs(uri));
