@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using System.Reflection;
 using System.Drawing;
 using Telerik.WinControls;
 using Telerik.WinControls.UI;
@@ -328,15 +327,14 @@ namespace Sage.UI.AppShell
 
 		private void DisplayPage()
 		{
-			object AdditionalHeaders = Missing.Value;
-			object CurrentPage = _currentPage;
+			string navigationAddress = _currentPage;
 
 			// if the page is not set then return
 			if (string.IsNullOrEmpty(_currentPage))
 				return;
 
 			// if the url contains 'InformationCenter.htm', show the information site instead
-			if (_currentPage.ToString().Contains(_InformationCenterHtm))
+			if (_currentPage.Contains(_InformationCenterHtm))
 			{
 				// The replacement is kept in _currentPage, so CurrentURL then reports the
 				// information site address.
@@ -349,21 +347,21 @@ namespace Sage.UI.AppShell
 			{
 				// An existing local file is navigated exactly as given, including any "#ShellID"
 				// part; other addresses lose it and have "%20" turned into spaces.
-				CurrentPage = _currentPage;
+				navigationAddress = _currentPage;
 			}
 			else
 			{
 				// if the url contains a # with ShellID appended, it needs to be removed so the browser will render
 				//   since the addition of the ShellID is used for message passing, the Url was not complete and
 				//   any messages back would be sent to the wrong window
-				CurrentPage = UrlWithoutShellID(_currentPage);
+				navigationAddress = UrlWithoutShellID(_currentPage);
 			}
 
 			// A COMException from Navigate is swallowed, leaving the old page shown while
 			// _currentPage already holds the new address.
 			try
 			{
-				Browser.Navigate(CurrentPage.ToString());
+				Browser.Navigate(navigationAddress);
 			}
 			catch (System.Runtime.InteropServices.COMException)
 			{
