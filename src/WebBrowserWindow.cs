@@ -450,10 +450,10 @@ namespace Sage.UI.AppShell
 
 		private string CleanURL(string url)
 		{
-			string s = "mk:@MSITStore:";
-			if (url.StartsWith(s, StringComparison.Ordinal))
+			string helpStorePrefix = "mk:@MSITStore:";
+			if (url.StartsWith(helpStorePrefix, StringComparison.Ordinal))
 			{
-				url = url.Substring(s.Length);
+				url = url.Substring(helpStorePrefix.Length);
 			}
 
 			// we are looking for the first occurance that matches either a "::" or a
