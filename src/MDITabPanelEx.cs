@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Sage.UI.AppShell
 {
     /// <summary>
-    /// Defines a wrapper class for Sync's TabbedMDIManager that handles some
+    /// Defines a wrapper class for Syncfusion's TabbedMDIManager that handles some
     /// active/deactive states of the contained windows.
     /// </summary>
     internal sealed class MDITabPanelEx : MDITabPanel
@@ -45,7 +45,7 @@ namespace Sage.UI.AppShell
         /// <summary>
         /// Initializes the interface with the TabbedMDIManager.
         /// </summary>
-        /// <param name="manager">The Syn.Win.TabbedMDIManager.</param>
+        /// <param name="manager">The Syncfusion TabbedMDIManager.</param>
         public MDITabPanelEx(TabbedMDIManager manager) : base(manager)
         {
 
