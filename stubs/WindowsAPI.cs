@@ -31,15 +31,10 @@ namespace Sage.UI.WindowsAPI
             _control = Control.FromHandle(handle);
         }
 
-        private Control Control
-        {
-            get { return _control; }
-        }
-
         /// <summary>Only the style bits are kept: WS_CHILDWINDOW when the window is not top-level.</summary>
         public int GetWindowLong(int index)
         {
-            Form form = Control as Form;
+            Form form = _control as Form;
             return index == Win32Const.GWL_STYLE && (form == null || !form.TopLevel) ? Win32Const.WS_CHILDWINDOW : 0;
         }
 
@@ -47,7 +42,7 @@ namespace Sage.UI.WindowsAPI
         public int SetWindowLong(int index, int value)
         {
             int old = GetWindowLong(index);
-            Form form = Control as Form;
+            Form form = _control as Form;
             if (index == Win32Const.GWL_STYLE && form != null && form.TopLevel && (value & Win32Const.WS_CHILDWINDOW) != 0)
             {
                 MakeChild(form);
@@ -58,14 +53,13 @@ namespace Sage.UI.WindowsAPI
         /// <summary>Moves this window into the control whose handle is given, and shows it there.</summary>
         public void SetParent(IntPtr parentHandle)
         {
-            Control control = Control;
-            Form form = control as Form;
+            Form form = _control as Form;
             if (form != null && form.TopLevel)
             {
                 MakeChild(form);
             }
-            Control.FromHandle(parentHandle).Controls.Add(control);
-            control.Visible = true;
+            Control.FromHandle(parentHandle).Controls.Add(_control);
+            _control.Visible = true;
         }
 
         /// <summary>As the child style does on Windows, this holds for an MDI container too, which Form.TopLevel refuses.</summary>
@@ -76,18 +70,17 @@ namespace Sage.UI.WindowsAPI
 
         public void PositionWindow(int x, int y, int width, int height)
         {
-            Control.Bounds = new Rectangle(x, y, width, height);
+            _control.Bounds = new Rectangle(x, y, width, height);
         }
 
         /// <summary>Delivers the message to the window's WndProc later, through its message loop.</summary>
         public void PostMessage(int message, int wParam, int lParam)
         {
-            Control control = Control;
             MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
-            control.BeginInvoke((MethodInvoker)delegate
+            _control.BeginInvoke((MethodInvoker)delegate
             {
-                Message m = Message.Create(control.Handle, message, new IntPtr(wParam), new IntPtr(lParam));
-                wndProc.Invoke(control, new object[] { m });
+                Message m = Message.Create(_control.Handle, message, new IntPtr(wParam), new IntPtr(lParam));
+                wndProc.Invoke(_control, new object[] { m });
             });
         }
     }
