@@ -73,7 +73,7 @@ namespace Telerik.WinControls.UI
     /// <summary>A button's content: what it sets on the button.</summary>
     public class RadButtonItem : RadElement
     {
-        private readonly Button _owner;
+        protected readonly Button _owner;
         private Image _image;
         private int _imageIndex = -1;
         private DisplayStyle _displayStyle = DisplayStyle.ImageAndText;
@@ -126,11 +126,8 @@ namespace Telerik.WinControls.UI
 
     public class RadButtonElement : RadButtonItem
     {
-        private readonly Button _owner;
-
         public RadButtonElement(Button owner) : base(owner)
         {
-            _owner = owner;
         }
 
         public bool ShowBorder
