@@ -190,8 +190,6 @@ namespace Sage.UI.AppShell
 
         public void ReceiveMessage(string xmlTypeDescriptor, object argument)
         {
-            SuccessResponse response = new SuccessResponse();
-
             IMessageTypeDescriptorReader descriptorReader
                 = new MessageTypeDescriptorReader(xmlTypeDescriptor);
 

@@ -10,11 +10,6 @@ namespace Sage.Messaging
         void ReceiveMessage(string xmlTypeDescriptor, object argument);
     }
 
-    /// <summary>The answer of a target that handled a message.</summary>
-    public class SuccessResponse
-    {
-    }
-
     /// <summary>Describes a message by its id; Xml is the descriptor that travels with it.</summary>
     public class MessageTypeDescriptor
     {
